@@ -229,6 +229,11 @@ namespace WPFExcelReport
                             GPRODUCER_TMP += GPRODUCER;
                         }
 
+                        fieldName = "ABPFARBE";
+                        aryByte = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwTEMP[fieldName].ToString().Trim());
+                        retString = Encoding.GetEncoding("gb2312").GetString(aryByte);
+                        dwTEMP[fieldName] = retString;
+
                         dwABPOS["ARTICLE"] = dwTEMP["ABPART"].ToString().Trim() + "-"
                                              + dwTEMP["ABPFARBE"].ToString().Trim() + "-"
                                              + dwTEMP["ABPVAR"].ToString().Trim();

@@ -159,6 +159,7 @@ namespace WPFExcelReport.Tests
             data.BuildABPOS(row);
             Assert.Equal("CA-1;府绸;BLUE", row["STDBATCHNO"]);
             Assert.Equal("一织厂", row["GPRODUCER"]);
+            Assert.Equal("W1001-本白-01", row["ARTICLE"]);
             Assert.Equal("C40S;", row["REMARK"]);
         }
     }
