@@ -26,10 +26,6 @@ namespace WPFExcelReport
             : base(_OracleDB, _proxy, "        ")
         {
         }
-        ~AB50AV95Data55()
-        {
-            if (OracleDB != null) OracleDB.Close();
-        }
 
        
         #endregion

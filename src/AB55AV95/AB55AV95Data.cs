@@ -24,13 +24,6 @@ namespace WPFExcelReport
             : base(_OracleDB, _proxy, "        ")
         {
         }
-        ~AB55AV95Data()
-        {
-            if (this.OracleDB != null)
-            {
-                this.OracleDB.Close();
-            }
-        }
         //'车间生产单(投产)数据查询
         public System.Data.DataSet GetABPOS(DataRow dwABPOS)
         {
@@ -483,9 +476,9 @@ LEFT JOIN ABFOLGE F ON  P.ABPAUFKRS=ABFAUFKRS AND P.ABPAUFLFD= ABFAUFLFD AND P.A
                 cmd.CommandText = @" SELECT BBWERTDAT,BMBEM,BBBS FROM BABEW W 
 LEFT JOIN BABST ON BMBAUMKRS=BBBAUMKRS AND BMBAUMLFD=BBBAUMLFD 
 WHERE BBBS IN ('13','21') 
-AND BBBAUMKRS||BBBAUMLFD=:SBEAMNO";
+AND ';'||:VWORDERNUM||';' LIKE '%;'||BBAUFKRS||'-'||BBAUFLFD||'-'||BBAUFPOS||';%'";
 
-                cmd.Parameters.Add("SBEAMNO", OracleType.NVarChar).Value = dwABPOS["SBEAMNO"].ToString();//浆纱单
+                cmd.Parameters.Add("VWORDERNUM", OracleType.NVarChar).Value = dwABPOS["VWORDERNUM"].ToString();//浆纱单
 
                 dsReturn = Connect2Proxy(cmd);
                 string sBBBS = "";

@@ -36,12 +36,6 @@ namespace WPFExcelReport
             setUI = _setUI;
         }
 
-        ~AB45AV95Data55()
-        {
-            if (OracleDB != null)
-                OracleDB.Close();
-        }
-
         public DataSet LoadABPOS(DataRow dwABPOS)
         {
             DataSet setTemp = new DataSet();

@@ -70,6 +70,8 @@ namespace WPFExcelReport.Tests
             Assert.Equal("浆纱厂", row["SPRODUCER"]);
             Assert.Equal("2500", row["SBEAMLENG"]);
             Assert.Equal("12", row["SBEAMNO"]);
+            Assert.Equal("缸1", row["SIZEBATCHNO"]);
+            Assert.Equal("20260118", row["SENDDATE"]);
             Assert.Equal("2490", row["BEAMALENG"]);
             Assert.Equal("2", row["ABEAMNO"]);
             Assert.Equal("WL001201", row["GLOOMNUM"]);
