@@ -39,25 +39,25 @@ namespace WPFExcelReport
             DataTable tableTemp = null;
             try
             {
-                OracleCommand commandGetDiePos = OracleDB.CreateCommand();
+                OracleCommand cmd = OracleDB.CreateCommand();
                 string ABPAUFKRS = dwABPOS["ABPAUFKRS"].ToString();
                 string ABPAUFLFD = dwABPOS["ABPAUFLFD"].ToString();
                 string ABPAUFPOS = dwABPOS["ABPAUFPOS"].ToString();
                 string ABPART = dwABPOS["ABPART"].ToString();
-                commandGetDiePos.CommandText = "SELECT P.ABPAUFKRS,P.ABPAUFLFD,P.ABPAUFPOS,P.ABPART, P.ABPVAR, P.ABPFARBE, '#' AS GAART,'#' AS GAVAR,'#' AS GAFARBE,P.ABPSOLLMENGE1,P.ABPSOLLMENGE5," +
+                cmd.CommandText = "SELECT P.ABPAUFKRS,P.ABPAUFLFD,P.ABPAUFPOS,P.ABPART, P.ABPVAR, P.ABPFARBE, '#' AS GAART,'#' AS GAVAR,'#' AS GAFARBE,P.ABPSOLLMENGE1,P.ABPSOLLMENGE5," +
                                "  P.ABPSOLLMENGE8,P.ABPLIEFDAT,P.ABPSTARTDAT,B.GSAGARNNR AS HLTNUM,P.ABPERLKZ,P.ABPERLDAT FROM ABPOS P LEFT JOIN GSDAT B " +
                                " ON P.ABPMANDANT = B.GSMANDANT AND P.ABPART = B.GSART AND P.ABPVAR = B.GSVAR " +
                                " WHERE P.ABPMANDANT='00' AND ABPERLKZ=:ABPERLKZ" +
                                " AND ABPAUFKRS LIKE '%'||:ABPAUFKRS||'%' AND ABPAUFLFD LIKE '%'||:ABPAUFLFD||'%' AND ABPAUFPOS LIKE '%'||:ABPAUFPOS||'%'" +
                                " AND ABPART LIKE '%'||:ABPART||'%'  ORDER BY  1,2,3";
 
-                commandGetDiePos.Parameters.Add("ABPERLKZ", OracleType.NVarChar).Value =dwABPOS["ABPERLKZ"].ToString();
-                commandGetDiePos.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = ABPAUFKRS;
-                commandGetDiePos.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = ABPAUFLFD;
-                commandGetDiePos.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = ABPAUFPOS;
-                commandGetDiePos.Parameters.Add("ABPART", OracleType.NVarChar).Value = ABPART;
+                cmd.Parameters.Add("ABPERLKZ", OracleType.NVarChar).Value =dwABPOS["ABPERLKZ"].ToString();
+                cmd.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = ABPAUFKRS;
+                cmd.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = ABPAUFLFD;
+                cmd.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = ABPAUFPOS;
+                cmd.Parameters.Add("ABPART", OracleType.NVarChar).Value = ABPART;
                                 
-                ret = Connect2Proxy(commandGetDiePos);
+                ret = Connect2Proxy(cmd);
                 if (ret.Tables.Count > 0)
                 {
                     tableTemp = ret.Tables[0];
@@ -68,12 +68,12 @@ namespace WPFExcelReport
                     QuDivideBy100.Enqueue("ABPSOLLMENGE5");
                     DivideBy100(tableTemp, QuDivideBy100);
                     
-                    foreach (DataRow quitem in tableTemp.Rows)
+                    foreach (DataRow dwUI in tableTemp.Rows)
                     {
                        
-                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(quitem["ABPFARBE"].ToString().Trim());
+                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwUI["ABPFARBE"].ToString().Trim());
                         var text = Encoding.GetEncoding("gb2312").GetString(gb2312encodingBytes);
-                        quitem["ABPFARBE"] = text;
+                        dwUI["ABPFARBE"] = text;
                        
                     }
                     
@@ -96,18 +96,18 @@ namespace WPFExcelReport
             DataTable tableTemp = null;
             try
             {
-                OracleCommand commandGetDiePos = OracleDB.CreateCommand();
-                commandGetDiePos.CommandText = "SELECT DISTINCT P.ABPAUFKRS||P.ABPAUFLFD||P.ABPAUFPOS AS YUORDER,P.ABPAUFART AS YUORDERTYPE,ABARESMG AS MUQUANTITY,LSLIEFNA,LSNAME1 AS TPRODUCER " +
+                OracleCommand cmd = OracleDB.CreateCommand();
+                cmd.CommandText = "SELECT DISTINCT P.ABPAUFKRS||P.ABPAUFLFD||P.ABPAUFPOS AS YUORDER,P.ABPAUFART AS YUORDERTYPE,ABARESMG AS MUQUANTITY,LSLIEFNA,LSNAME1 AS TPRODUCER " +
                                                 " FROM ABAUFM M LEFT JOIN ABPOS P ON P.ABPAUFKRS=M.ABAVKAUFKRS AND P.ABPAUFLFD=M.ABAVKAUFLFD AND P.ABPAUFPOS=M.ABAVKAUFPOS" +
                                                 " LEFT JOIN ABFOLGE F ON  P.ABPAUFKRS=ABFAUFKRS AND P.ABPAUFLFD= ABFAUFLFD AND P.ABPAUFPOS=F.ABFAUFPOS JOIN LIEFDAT L ON " +
                                                 " F.ABFLIEFNR=L.LSLIEFNR AND F.ABFMANDANT =L.LSMANDANT " +
                                                 " WHERE  M.ABAAPOS>'0001' AND P.ABPAUFART in('DI','PR','VW') " +
                                                 "  AND M.ABAAUFKRS=:ABPAUFKRS AND M.ABAAUFLFD=:ABPAUFLFD AND M.ABAAUFPOS=:ABPAUFPOS";
-                commandGetDiePos.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
-                commandGetDiePos.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
-                commandGetDiePos.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
+                cmd.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
+                cmd.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
+                cmd.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
 
-                dsTemp = Connect2Proxy(commandGetDiePos);
+                dsTemp = Connect2Proxy(cmd);
                 if (dsTemp.Tables.Count > 0)
                 {
                     tableTemp = dsTemp.Tables[0];
@@ -119,20 +119,20 @@ namespace WPFExcelReport
                     String yarnusage = "";
                     String quantity = "";
                     String changshang = "";
-                    String weisha = "";
+                    String usages = "";
                     String jingsha = "";
-                    foreach (DataRow quitem in tableTemp.Rows)
+                    foreach (DataRow dwUI in tableTemp.Rows)
                     {
 
-                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(quitem["TPRODUCER"].ToString().Trim());
+                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwUI["TPRODUCER"].ToString().Trim());
                         var text = Encoding.GetEncoding("gb2312").GetString(gb2312encodingBytes);
-                        quitem["TPRODUCER"] = text;
-                        yarnusage = quitem["YUORDERTYPE"].ToString().Trim();
+                        dwUI["TPRODUCER"] = text;
+                        yarnusage = dwUI["YUORDERTYPE"].ToString().Trim();
                         if (yarnusage == "PR" || yarnusage == "DI")
                         {
-                            quantity = quitem["MUQUANTITY"].ToString().Trim();
-                            weisha += "纬纱:" + quantity + ";";
-                            yarnusage = quitem["TPRODUCER"].ToString().Trim() + ";";
+                            quantity = dwUI["MUQUANTITY"].ToString().Trim();
+                            usages += "纬纱:" + quantity + ";";
+                            yarnusage = dwUI["TPRODUCER"].ToString().Trim() + ";";
                             if (!changshang.Contains(yarnusage) && yarnusage != ";")
                             {
                                 changshang += yarnusage;
@@ -140,20 +140,20 @@ namespace WPFExcelReport
                         }
                         if (yarnusage == "VW")
                         {
-                            quantity = quitem["MUQUANTITY"].ToString().Trim();
-                            weisha += "经纱:" + quantity + ";";
-                            yarnusage = quitem["TPRODUCER"].ToString().Trim() + ";";
+                            quantity = dwUI["MUQUANTITY"].ToString().Trim();
+                            usages += "经纱:" + quantity + ";";
+                            yarnusage = dwUI["TPRODUCER"].ToString().Trim() + ";";
                             if (!jingsha.Contains(yarnusage) && yarnusage != ";")
                             {
                                 jingsha += yarnusage;
                             }
                         }
                     }
-                    weisha += "***";
-                    weisha = weisha.Replace(";***", "");
-                    weisha = weisha.Replace("***", "");
-                    weisha = weisha.Replace(";", Environment.NewLine);
-                    dwABPOS["YARNUSAGE"] = weisha;
+                    usages += "***";
+                    usages = usages.Replace(";***", "");
+                    usages = usages.Replace("***", "");
+                    usages = usages.Replace(";", Environment.NewLine);
+                    dwABPOS["YARNUSAGE"] = usages;
 
                     jingsha += "***";
                     jingsha = jingsha.Replace(";***", "");
@@ -166,7 +166,7 @@ namespace WPFExcelReport
                     changshang = changshang.Replace("***", "");
                     changshang = changshang.Replace(";", Environment.NewLine);
                     dwABPOS["GPRODUCER"] = changshang;
-                    Tracer.Verbose(ABPOS + " 纱线用途", weisha);
+                    Tracer.Verbose(ABPOS + " 纱线用途", usages);
                     ds.Merge(dsTemp);
 
                 }
@@ -186,15 +186,15 @@ namespace WPFExcelReport
             DataTable tableTemp = null;
             try
             {
-                OracleCommand commandGetDiePos = OracleDB.CreateCommand();
-                commandGetDiePos.CommandText = "SELECT GAART,GAVAR,GAFARBE,GAKG1,GAKG2,GAKG3,GAKG4,GAKG5,GAKG6,GAKG7 FROM ABPOS P LEFT JOIN GAAUF F ON" +
+                OracleCommand cmd = OracleDB.CreateCommand();
+                cmd.CommandText = "SELECT GAART,GAVAR,GAFARBE,GAKG1,GAKG2,GAKG3,GAKG4,GAKG5,GAKG6,GAKG7 FROM ABPOS P LEFT JOIN GAAUF F ON" +
                                         " P.ABPAUFKRS=F.GAAUFKRS AND P.ABPAUFLFD=F.GAAUFLFD AND P.ABPAUFPOS=F.GAAUFPOS WHERE GAAUFKRS=:ABPAUFKRS AND " +
                                         " GAAUFLFD=:ABPAUFLFD AND GAAUFPOS=:ABPAUFPOS AND GASA = '713' ";
-                commandGetDiePos.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
-                commandGetDiePos.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
-                commandGetDiePos.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
+                cmd.Parameters.Add("ABPAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
+                cmd.Parameters.Add("ABPAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
+                cmd.Parameters.Add("ABPAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
 
-                dsTemp = Connect2Proxy(commandGetDiePos);
+                dsTemp = Connect2Proxy(cmd);
                 if (dsTemp.Tables.Count > 0)
                 {
                     tableTemp = dsTemp.Tables[0];
@@ -208,7 +208,7 @@ namespace WPFExcelReport
                     DivideBy100(tableTemp, QuDivideBy100);
 
                     int colorNum = 0;
-                    String yarnusage = "";
+                    String yarnInfo = "";
 
                     String gawait = "";
 
@@ -217,37 +217,37 @@ namespace WPFExcelReport
                     kg3 = 0;
                     kg5 = 0;
                     kg6 = 0;
-                    foreach (DataRow quitem in tableTemp.Rows)
+                    foreach (DataRow dwUI in tableTemp.Rows)
                     {
-                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(quitem["GAFARBE"].ToString().Trim());
+                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwUI["GAFARBE"].ToString().Trim());
                         var text = Encoding.GetEncoding("gb2312").GetString(gb2312encodingBytes);
-                        quitem["GAFARBE"] = text;
+                        dwUI["GAFARBE"] = text;
                         colorNum++;
-                        yarnusage = quitem["GAKG1"].ToString().Trim();
-                        kg1 = Convert.ToDecimal(yarnusage);
-                        yarnusage = quitem["GAKG3"].ToString().Trim();
-                        kg3 = Convert.ToDecimal(yarnusage);
-                        yarnusage = quitem["GAKG5"].ToString().Trim();
-                        kg5 = Convert.ToDecimal(yarnusage);
-                        yarnusage = quitem["GAKG6"].ToString().Trim();
-                        kg6 = Convert.ToDecimal(yarnusage);
+                        yarnInfo = dwUI["GAKG1"].ToString().Trim();
+                        kg1 = Convert.ToDecimal(yarnInfo);
+                        yarnInfo = dwUI["GAKG3"].ToString().Trim();
+                        kg3 = Convert.ToDecimal(yarnInfo);
+                        yarnInfo = dwUI["GAKG5"].ToString().Trim();
+                        kg5 = Convert.ToDecimal(yarnInfo);
+                        yarnInfo = dwUI["GAKG6"].ToString().Trim();
+                        kg6 = Convert.ToDecimal(yarnInfo);
                         if (kg1 > kg5)
                         {
-                            yarnusage = "";
-                            yarnusage = yarnusage + quitem["GAART"].ToString().Trim() + ".";
-                            yarnusage = yarnusage + quitem["GAVAR"].ToString().Trim() + ".";
-                            yarnusage += quitem["GAFARBE"].ToString().Trim();
-                            yarnusage = yarnusage + "总需求" + kg1.ToString() + "kg,";
-                            yarnusage = yarnusage + "已留位" + kg3.ToString() + "kg,";
-                            yarnusage = yarnusage + "已发纱" + kg5.ToString() + "kg,";
-                            yarnusage = yarnusage + "已消耗" + kg6.ToString() + "kg.";
+                            yarnInfo = "";
+                            yarnInfo = yarnInfo + dwUI["GAART"].ToString().Trim() + ".";
+                            yarnInfo = yarnInfo + dwUI["GAVAR"].ToString().Trim() + ".";
+                            yarnInfo += dwUI["GAFARBE"].ToString().Trim();
+                            yarnInfo = yarnInfo + "总需求" + kg1.ToString() + "kg,";
+                            yarnInfo = yarnInfo + "已留位" + kg3.ToString() + "kg,";
+                            yarnInfo = yarnInfo + "已发纱" + kg5.ToString() + "kg,";
+                            yarnInfo = yarnInfo + "已消耗" + kg6.ToString() + "kg.";
                             if (kg1 - kg3 - kg5 > 0)
                             {
-                                gawait = gawait + yarnusage + "待料@" + (kg1 - kg3 - kg5).ToString() + "kg;";
+                                gawait = gawait + yarnInfo + "待料@" + (kg1 - kg3 - kg5).ToString() + "kg;";
                             }
                             else
                             {
-                                gawait = gawait + yarnusage + ";";
+                                gawait = gawait + yarnInfo + ";";
                             }
                         }
                     }
@@ -284,40 +284,40 @@ namespace WPFExcelReport
             DataTable tableTemp = null;
             try
             {
-                OracleCommand commandGetDiePos = OracleDB.CreateCommand();
-                commandGetDiePos.CommandText = " SELECT DISTINCT LSLIEFNA,LSNAME1 FROM ABFOLGE F,LIEFDAT L " +
+                OracleCommand cmd = OracleDB.CreateCommand();
+                cmd.CommandText = " SELECT DISTINCT LSLIEFNA,LSNAME1 FROM ABFOLGE F,LIEFDAT L " +
                                 " WHERE ABFMANDANT='00'  AND  ABFAUFKRS=:ABFAUFKRS AND ABFAUFLFD=:ABFAUFLFD AND ABFAUFPOS=:ABFAUFPOS " +
                                 " AND F.ABFLIEFNR=L.LSLIEFNR";
-                commandGetDiePos.Parameters.Add("ABFAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
-                commandGetDiePos.Parameters.Add("ABFAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
-                commandGetDiePos.Parameters.Add("ABFAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
+                cmd.Parameters.Add("ABFAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
+                cmd.Parameters.Add("ABFAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
+                cmd.Parameters.Add("ABFAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
 
-                dsTemp = Connect2Proxy(commandGetDiePos);
+                dsTemp = Connect2Proxy(cmd);
                 if (dsTemp.Tables.Count > 0)
                 {
                     tableTemp = dsTemp.Tables[0];
                     tableTemp.TableName = "ABFOLGE";
-                    String currencyType = "";
-                    String currency = "";
+                    String producer = "";
+                    String producers = "";
 
-                    foreach (DataRow quitem in tableTemp.Rows)
+                    foreach (DataRow dwUI in tableTemp.Rows)
                     {
 
-                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(quitem["LSNAME1"].ToString().Trim());
+                        var gb2312encodingBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(dwUI["LSNAME1"].ToString().Trim());
                         var text = Encoding.GetEncoding("gb2312").GetString(gb2312encodingBytes);
-                        quitem["LSNAME1"] = text;
-                        currencyType = text + ";";
-                        if (!currency.Contains(currencyType) && currencyType != ";")
+                        dwUI["LSNAME1"] = text;
+                        producer = text + ";";
+                        if (!producers.Contains(producer) && producer != ";")
                         {
-                            currency += currencyType;
+                            producers += producer;
                         }
                     }
-                    currency += "***";
-                    currency = currency.Replace(";***", "");
-                    currency = currency.Replace("***", "");
-                    currency = currency.Replace(";", Environment.NewLine);
-                    dwABPOS["YPRODUCER"] = currency;
-                    Tracer.Verbose(ABPOS + " 染纱厂", currency);
+                    producers += "***";
+                    producers = producers.Replace(";***", "");
+                    producers = producers.Replace("***", "");
+                    producers = producers.Replace(";", Environment.NewLine);
+                    dwABPOS["YPRODUCER"] = producers;
+                    Tracer.Verbose(ABPOS + " 染纱厂", producers);
                     ds.Merge(dsTemp);
 
                 }
