@@ -399,32 +399,32 @@ namespace WPFExcelReport
         public DataSet GetBABST(DataRow dwUIABPOS, DataRow dwABPOS)
         {
             DataSet setTemp = new DataSet();
-            DataSet setABBEWGSTAWA = new DataSet();
-            DataTable tableABBEWGSTAWA = null;
+            DataSet setBABST = new DataSet();
+            DataTable tableBABST = null;
 
             try
             {
                 OracleCommand cmd = OracleDB.CreateCommand();
                 cmd.CommandText = "SELECT DISTINCT BMBEM,BMSOLLLG, BMSOLLVLG,BMBAUMKRS,BMBAUMLFD FROM BABST M,BABEW W "
                                   + " WHERE BMAUFKRS=BBAUFKRS AND BMAUFLFD=BBAUFLFD AND BMAUFPOS=BBAUFPOS "
-                                  + " AND BMAUFKRS=:BMARFKRS AND BMAUFLFD=:BMAUFLFD AND BMAUFPOS=:BMAUFPOS"
+                                  + " AND BMAUFKRS=:BMAUFKRS AND BMAUFLFD=:BMAUFLFD AND BMAUFPOS=:BMAUFPOS"
                                   ;
 
-                cmd.Parameters.Add("BMARFKRS", OracleType.NVarChar).Value = dwUIABPOS["ABPAUFKRS"].ToString();
+                cmd.Parameters.Add("BMAUFKRS", OracleType.NVarChar).Value = dwUIABPOS["ABPAUFKRS"].ToString();
                 cmd.Parameters.Add("BMAUFLFD", OracleType.NVarChar).Value = dwUIABPOS["ABPAUFLFD"].ToString();
                 cmd.Parameters.Add("BMAUFPOS", OracleType.NVarChar).Value = dwUIABPOS["ABPAUFPOS"].ToString();
 
-                setABBEWGSTAWA = base.Connect2Proxy(cmd);
+                setBABST = base.Connect2Proxy(cmd);
 
-                if (setABBEWGSTAWA.Tables.Count > 0)
+                if (setBABST.Tables.Count > 0)
                 {
-                    tableABBEWGSTAWA = setABBEWGSTAWA.Tables[0];
-                    tableABBEWGSTAWA.TableName = "BABST";
+                    tableBABST = setBABST.Tables[0];
+                    tableBABST.TableName = "BABST";
 
                     Queue fieldNames = new Queue();
                     fieldNames.Enqueue("BMSOLLLG");
                     fieldNames.Enqueue("BMSOLLVLG");
-                    base.DivideBy10(tableABBEWGSTAWA, fieldNames);
+                    base.DivideBy10(tableBABST, fieldNames);
 
                     string fieldName = "";
                     byte[] aryByte;
@@ -435,7 +435,7 @@ namespace WPFExcelReport
                     double sollmeter;
                     double vsollmeter = 0;
                     int count = 0;  //染缸次数
-                    foreach (DataRow dwTEMP in tableABBEWGSTAWA.Rows)
+                    foreach (DataRow dwTEMP in tableBABST.Rows)
                     {
                         fieldName = "BMBEM";
                         //截取中文乱码
@@ -458,7 +458,7 @@ namespace WPFExcelReport
                     dwABPOS["BEAMALENG"] = vsollmeter;  //计算实际染色长度
                     dwABPOS["ABEAMNO"] = count;
                 }
-                setTemp.Merge(setABBEWGSTAWA);
+                setTemp.Merge(setBABST);
             }
             catch (Exception exp)
             {

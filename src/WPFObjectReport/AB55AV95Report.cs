@@ -65,10 +65,10 @@ namespace WPFExcelReport
       exAgent.Company = strCompany;
       exAgent.strExcelFile = strExcelFile;
 
-      String ssCon = System.DateTime.Now.Year.ToString() +
+      String sToday = System.DateTime.Now.Year.ToString() +
           System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString();
 
-      DocPath = @"Planning\织造\WB" + ssCon + ".xls";
+      DocPath = @"Planning\织造\WB" + sToday + ".xls";
       DocName = System.DateTime.Now.ToShortTimeString().Replace(":", "");
 
       exAgent.CreateNewSheet(DocPath, MenuCode, DocName, "", "");
