@@ -189,8 +189,6 @@ LEFT JOIN ABFOLGE F ON F.ABFAUFKRS=P.ABPAUFKRS AND F.ABFAUFLFD=P.ABPAUFLFD AND F
             DataSet dsReturn = base.GetVKPOS(dwABPOS);
 
             string sABAVKAUFTYP = "";
-            string sSBEAMLENG = "";
-            string sSBEAMNO = "";
             if (dsReturn.Tables.Contains("ABAUFM"))
             {
                 foreach (DataRow dwUI in dsReturn.Tables["ABAUFM"].Rows)
@@ -363,12 +361,10 @@ LEFT JOIN ABFOLGE F ON  P.ABPAUFKRS=ABFAUFKRS AND P.ABPAUFLFD= ABFAUFLFD AND P.A
         public override System.Data.DataSet GetReservedOrder(System.Data.DataRow dwABPOS, ref ArrayList listDIOrder, ref ArrayList listPROrder, string OrderNum="")
         {
             AB45AV95Data55 abFunc = new AB45AV95Data55();
-            AB50AV95Data55 ab55Func = new AB50AV95Data55();
             abFunc.proxy = proxy;
             abFunc.OracleDB = OracleDB;
             DataSet dsABPOSMO = new DataSet();
             DataSet dsReturn = new DataSet();
-            DataTable dtTemp = null;
             DataRow dwABPOSRsvd = dwABPOS.Table.Clone().NewRow();
             try
             {
@@ -382,7 +378,6 @@ LEFT JOIN ABFOLGE F ON  P.ABPAUFKRS=ABFAUFKRS AND P.ABPAUFLFD= ABFAUFLFD AND P.A
                     string sABPAUFART = "";
                     string sRsvdOrder = "";
                     string sPROrder = "";
-                    string sSortOrder = "";
                     string sPROrderNames = "";
                     double dSBEAMLENG = 0;
                     int iSBEAMNO = 0;
@@ -482,7 +477,6 @@ AND ';'||:VWORDERNUM||';' LIKE '%;'||BBAUFKRS||'-'||BBAUFLFD||'-'||BBAUFPOS||';%
 
                 dsReturn = Connect2Proxy(cmd);
                 string sBBBS = "";
-                string sSizingDate = "";
                 string sSizingBatchs = "";
                 string sSizingBatch = "";
                 if (dsReturn.Tables.Count > 0)
@@ -556,10 +550,10 @@ AND ';'||:VWORDERNUM||';' LIKE '%;'||BBAUFKRS||'-'||BBAUFLFD||'-'||BBAUFPOS||';%
                 string sPara = "";
                 string sOrderPre = "";
                 string sOrderSuc = "";
-                Decimal dKG1 = new Decimal(0);
-                Decimal dKG3 = new Decimal(0);
-                Decimal dKG5 = new Decimal(0);
-                Decimal dKG6 = new Decimal(0);
+                decimal dKG1 = 0;
+                decimal dKG3 = 0;
+                decimal dKG5 = 0;
+                decimal dKG6 = 0;
 
                 if (dsReturn.Tables.Count > 0)
                 {
@@ -770,11 +764,6 @@ AND ';'||:VWORDERNUM||';' LIKE '%;'||BBAUFKRS||'-'||BBAUFLFD||'-'||BBAUFPOS||';%
             ABPOS = ThreadCount.ToString() + ": " + ABPOS;
             try
             {
-                string sPara = "";
-                string sOrder = "";
-                string sOrderPLM = "";
-
-
                 GetVKPOS(dwUIABPOS);   //留位信息
                 GetFFABRICEINFOByDI(dwUIABPOS); //找DI订单
 

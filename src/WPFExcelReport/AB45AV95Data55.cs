@@ -208,7 +208,6 @@ namespace WPFExcelReport
                     string retString;
                     string GPRODUCER = "";
                     string GPRODUCER_TMP = "";
-                    double gmeter = 0;
 
                     foreach (DataRow dwTEMP in tableFABRICEINFO.Rows)
                     {
@@ -266,7 +265,6 @@ namespace WPFExcelReport
 
             DataSet setTemp = new DataSet();
             DataSet setRESERVEORDER = new DataSet();
-            DataTable tableRESERVEORDER = null;
 
             DataRow dw = dwABPOS.Table.Clone().NewRow();
             try
@@ -280,9 +278,6 @@ namespace WPFExcelReport
                 if (setRESERVEORDER.Tables.Count > 0)
                 {
                     string ABPAUFART = "";
-                    string tmpABPAUFART = "";
-                    string GSTYLE = "";
-                    string GCOLORNAME = "";
 
                     foreach (DataRow dwTEMP in setRESERVEORDER.Tables["RESERVEDORDER"].Rows)
                     {
@@ -372,7 +367,6 @@ namespace WPFExcelReport
                     tableABFOLGE = setABFOLGE.Tables[0];
                     tableABFOLGE.TableName = "ABFOLGE";
 
-                    string fieldName = "";
                     double ABFRUECKDAT = 0;
 
                     foreach (DataRow dwTEMP in tableABFOLGE.Rows)
@@ -429,8 +423,6 @@ namespace WPFExcelReport
                     string fieldName = "";
                     byte[] aryByte;
                     string retString;
-                    string BMBEM = "";
-                    string BMBAUMKRS = "";
 
                     double sollmeter;
                     double vsollmeter = 0;
@@ -479,10 +471,6 @@ namespace WPFExcelReport
 
                 ABPOS = dw["ABPAUFKRS"] + "." + dw["ABPAUFLFD"] + "." + dw["ABPAUFPOS"];
                 ABPOS = ThreadCount + ": " + ABPOS;
-
-                string BMBEM = "";
-                string BMINPUTDATE = "";
-                string BMUINPUTDATE = "";
 
                 GetVKPOS(dw);
 

@@ -114,7 +114,7 @@ private void btnQuery_Click(object sender, RoutedEventArgs e)
             dwUIABPOS["ABPAUFPOS"] = m_Data.Right("000" + s_POS, 3);
         }
         dwUIABPOS["ABPZUGET"] = "0"; // 既返标记,空置
-        dwUIABPOS["ABPART"] = this.txtArticle.Text.ToString().Trim();
+        dwUIABPOS["ABPART"] = this.txtArticle.Text.Trim();
         setResult = m_Data.LoadABPOS(this.dwUIABPOS);
         setUI.Merge(setResult);
         totalrecord = setUI.ABPOS.Rows.Count;
@@ -135,7 +135,6 @@ private void Window_Loaded(object sender, RoutedEventArgs e)
 {
     try
     {
-        dwUIABPOS = setUI.ABPOS.NewRow();
         dwUIABPOS = setUI.ABPOS.NewRow();
         if (setUI != null)
         {

@@ -5,7 +5,6 @@ namespace WPFExcelReport
 {
   public class AB55AV95Report : BaseReport
   {
-    byte[] b;
     string strCompany;
     string strExcelFile;
 
